@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using UnityEngine;
 using WebSocketSharp;
 
@@ -28,6 +29,7 @@ public class connection : MonoBehaviour
 
     // messages
     private string message = "";
+    private readonly ConcurrentQueue<string> messages = new ConcurrentQueue<string>();
 
     // light that is selected to be handled individually
     string activeLight;
@@ -67,9 +69,9 @@ public class connection : MonoBehaviour
             Debug.Log(e.Data);
             if (message.GetType() == typeof(string))
             {
-                // Only the latest message is kept: if two arrive before the next frame, the first
-                // is overwritten and never handled.
-                message = e.Data;
+                // Every message is queued, so several that arrive before the next frame are all
+                // handled, in order.
+                messages.Enqueue(e.Data);
                 messageReceived = true;
             }
         };
@@ -86,10 +88,14 @@ public class connection : MonoBehaviour
         // if a new message was received handle the message accordingly
         if (messageReceived)
         {
-            // The flag is cleared after handling, so a message that arrives during handling is
-            // dropped once the flag resets.
-            handleReceivedMessage();
+            // The flag is cleared before the queue is emptied, so a message that arrives meanwhile
+            // is handled now or in the next frame.
             messageReceived = false;
+            while (messages.TryDequeue(out var next))
+            {
+                message = next;
+                handleReceivedMessage();
+            }
         }
     }
 
@@ -111,9 +117,8 @@ public class connection : MonoBehaviour
             if (message == "\"TURN_ON\"")
             {
                 Debug.Log("TURN ON: " + message);
-                // Only the right lamp is checked, so both lamps are reset to 3 and white only when
-                // the right one is fully off.
-                if (pointLightRight.intensity == 0)
+                // Both lamps are reset to 3 and white when either of them is fully off.
+                if (pointLightRight.intensity == 0 || pointLightLeft.intensity == 0)
                 {
                     // if the light is off turn it on at intensity 3
                     pointLightRight.intensity = 3;
@@ -411,7 +416,7 @@ public class connection : MonoBehaviour
             else if (device.Equals("BLINDS"))
             {
                 // blinds go UP
-                if (message == "\"INCREASE\"" && blinds.transform.position.y > 19)
+                if (message == "\"INCREASE\"" && blinds.transform.position.y < 35)
                 {
                     // INCREASE raises the blinds in 0.2 steps and DECREASE lowers them; each guard
                     // is checked before the move, so the limit can be passed by one step.
@@ -419,7 +424,7 @@ public class connection : MonoBehaviour
                 }
 
                 // blinds go DOWN
-                if (message == "\"DECREASE\"" && blinds.transform.position.y < 35)
+                if (message == "\"DECREASE\"" && blinds.transform.position.y > 19)
                 {
                     blinds.transform.Translate(0, (float)-0.2, 0);
                 }
@@ -534,8 +539,13 @@ public class connection : MonoBehaviour
         // set mode to ONE_DEVICE
         if (message == "\"ONE_DEVICE\"")
         {
-            // Only the mode changes; the device and lamp chosen earlier stay selected.
+            // Only the mode changes; the device and lamp chosen earlier stay selected, and the left
+            // lamp is taken when the lights were chosen with no lamp (after the blinds).
             mode = "ONE_DEVICE";
+            if (device.Equals("LIGHTS") && activeLight.Equals(" "))
+            {
+                activeLight = "LEFT";
+            }
             
         }
     }

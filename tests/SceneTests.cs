@@ -134,6 +134,9 @@ public sealed class SceneTests : IDisposable
         AssertIntensities(3, 3);
         Assert.Equal(Color.white, right.color);
         Assert.Equal(Color.white, left.color);
+
+        Send("ONE_DEVICE", "TURN_OFF", "ALL_LIGHTS", "TURN_ON");
+        AssertIntensities(3, 3);
     }
 
     [Fact]
@@ -159,6 +162,9 @@ public sealed class SceneTests : IDisposable
         Send("DECREASE", "DECREASE");
         Assert.Equal(26.8f, blinds.transform.position.y, 3);
         AssertIntensities(3, 3);
+        blinds.transform.position = new Vector3(0, 35, 0);
+        Send("INCREASE");
+        Assert.Equal(35f, blinds.transform.position.y, 3);
     }
 
     [Fact]
@@ -200,6 +206,8 @@ public sealed class SceneTests : IDisposable
         AssertIntensities(3.2f, 3.2f);
         Send("ONE_DEVICE", "INCREASE");
         Assert.Equal(27.2f, blinds.transform.position.y, 3);
+        Send("ALL_LIGHTS", "ONE_DEVICE", "RIGHT");
+        Assert.Equal("RIGHT LIGHT", Reply());
     }
 
     [Fact]
