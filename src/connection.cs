@@ -132,8 +132,8 @@ public class connection : MonoBehaviour
             if (message == "\"INCREASE\"" && pointLightRight.intensity <= 6)
             {
                 Debug.Log("INCREASE: " + message);
-                pointLightRight.intensity += (float)0.2;
-                pointLightLeft.intensity += (float)0.2;
+                pointLightRight.intensity += 0.2f;
+                pointLightLeft.intensity += 0.2f;
                 lastpointLightRight = pointLightRight.intensity;
                 lastpointLightLeft = pointLightLeft.intensity;
             }
@@ -142,8 +142,8 @@ public class connection : MonoBehaviour
             if (message == "\"DECREASE\"" && pointLightRight.intensity >= 0)
             {
                 Debug.Log("DECREASE: " + message);
-                pointLightRight.intensity -= (float)0.2;
-                pointLightLeft.intensity -= (float)0.2;
+                pointLightRight.intensity -= 0.2f;
+                pointLightLeft.intensity -= 0.2f;
                 lastpointLightRight = pointLightRight.intensity;
                 lastpointLightLeft = pointLightLeft.intensity;
             }
@@ -206,14 +206,14 @@ public class connection : MonoBehaviour
                 // increase light intensity
                 if (message == "\"INCREASE\"" && pointLightLeft.intensity <= 6)
                 {
-                    pointLightLeft.intensity += (float)0.2;
+                    pointLightLeft.intensity += 0.2f;
                     lastpointLightLeft = pointLightLeft.intensity;
                 }
 
                 // decrease light intensity
                 if (message == "\"DECREASE\"" && pointLightLeft.intensity >= 0)
                 {
-                    pointLightLeft.intensity -= (float)0.2;
+                    pointLightLeft.intensity -= 0.2f;
                     lastpointLightLeft = pointLightLeft.intensity;
                 }
 
@@ -318,14 +318,14 @@ public class connection : MonoBehaviour
                 // increase light intensity
                 if (message == "\"INCREASE\"" && pointLightRight.intensity <= 6)
                 {
-                    pointLightRight.intensity += (float)0.2;
+                    pointLightRight.intensity += 0.2f;
                     lastpointLightRight = pointLightRight.intensity;
                 }
 
                 // decrease light intensity
                 if (message == "\"DECREASE\"" && pointLightRight.intensity >= 0)
                 {
-                    pointLightRight.intensity -= (float)0.2;
+                    pointLightRight.intensity -= 0.2f;
                     lastpointLightRight = pointLightRight.intensity;
                 }
 
@@ -420,13 +420,13 @@ public class connection : MonoBehaviour
                 {
                     // INCREASE raises the blinds in 0.2 steps and DECREASE lowers them; each guard
                     // is checked before the move, so the limit can be passed by one step.
-                    blinds.transform.Translate(0, (float)0.2, 0);
+                    blinds.transform.Translate(0, 0.2f, 0);
                 }
 
                 // blinds go DOWN
                 if (message == "\"DECREASE\"" && blinds.transform.position.y > 19)
                 {
-                    blinds.transform.Translate(0, (float)-0.2, 0);
+                    blinds.transform.Translate(0, -0.2f, 0);
                 }
 
                 // change device to RIGHT LIGHT
